@@ -268,6 +268,7 @@ namespace DuplicateFileMerge
                     {
                         list_index   = ed.list_index;
                         merged_index = ed.merged_index;
+                        ret = true;
                         break;
                     }
                 }
@@ -313,6 +314,8 @@ namespace DuplicateFileMerge
                 dest_path = String.Empty;
                 merge_dir_path = String.Empty;
                 delete_list.Clear();
+
+                kind = 0;
 
                 keep_list.Clear();
                 keep_flg = false;

@@ -207,7 +207,7 @@ class common{
 			wild_str = wild_setting[j];
 			if(true==hankaku_change_flg){
 				try{
-						wild_str = hankaku_change(wild_str,string.Empty,true);
+						wild_str = hankaku_change(wild_str,hankaku_setthing,true);
 				}catch{
 				}
 			}
@@ -227,7 +227,7 @@ class common{
 					// working on the previous result. Both sides get the same width and case
 					// folding so they compare alike.
 					while(-1!=(last_at = retV.IndexOf(wild_str))){
-						retV = retV.Substring(last_at+1);
+						retV = retV.Substring(last_at + wild_str.Length);
 					}
 				}else{
 					// Trailing "**" cuts at the first match: "a-b-c" and "-**" give "a".
@@ -256,7 +256,7 @@ class common{
 					// "a*b" cuts each span from a through the next b: "1a2b3" gives "13". If no b
 					// follows, the text stays as it is.
 					while(-1!=(start_at = retV.IndexOf(first_wstr))){
-						if( -1 == (last_at = retV.IndexOf(last_wstr,start_at+1))){
+						if( -1 == (last_at = retV.IndexOf(last_wstr,start_at+first_wstr.Length))){
 							break;	//	途中で見つからなければ、そのまま出る！
 						}else{
 							retV = retV.Substring(0,start_at) + retV.Substring(last_at+last_wstr.Length);

@@ -1055,7 +1055,7 @@ namespace DuplicateFileMerge
                     if (backup_flg)
                     {
                         // A failed backup returns false before the source is touched.
-                        if (!common_file.file_backup(dest_file, 0, "_old", false, 0, false, ref wait_flg))
+                        if (!common_file.file_backup(dest_file, (int)Backup_Param.add_place_kind.extension, "_old", false, 0, false, ref wait_flg))
                             return false;
                     }
                     else
@@ -1165,6 +1165,7 @@ namespace DuplicateFileMerge
             bool nomal_disp = false;
 
             List<string> check_del_path = new List<string>();
+            List<int> check_disp_kind = new List<int>();
 
             int i;
 
@@ -1199,6 +1200,7 @@ namespace DuplicateFileMerge
                                     + trk_ret[0] + "」を削除しますか？", "実行確認", MessageBoxButtons.YesNo))
                             {
                                 check_del_path.Add(trk_ret[0]);
+                                check_disp_kind.Add(disp_kind_list[i]);
                                 trk_ret_flg = true;
                             }
                         }
@@ -1235,6 +1237,7 @@ namespace DuplicateFileMerge
                 else
                 {
                     check_del_path.Add(del_path_str);
+                    check_disp_kind.Add(disp_kind_list[i]);
                 }
             }
 
@@ -1328,7 +1331,7 @@ namespace DuplicateFileMerge
                                 }
                                 else
                                 {
-                                    if (common_file.DeleteDirectory(check_del_path[i], disp_kind_list[i]))
+                                    if (common_file.DeleteDirectory(check_del_path[i], check_disp_kind[i]))
                                     {
                                         ret = true;
                                     }
@@ -1664,9 +1667,8 @@ namespace DuplicateFileMerge
                 if (file_and_info_copy(src_path, dest_path, parent_make_flg))
                 {
                     file_delete(src_path, true);
+                    ret = true;
                 }
-
-                ret = true;
             }
             catch (System.UnauthorizedAccessException)
             {
@@ -1720,7 +1722,7 @@ namespace DuplicateFileMerge
                 }
                 else
                 {
-                    file_delete(path, true);
+                    ret = file_delete(path, true);
                 }
             }
 

@@ -607,9 +607,9 @@ namespace DuplicateFileMerge
 
 				if (src_pixel != dest_pixel)
 				{
-					// With no colour tolerance the first differing pixel ends the scan, so
-					// match_cnt and all cover only the pixels before it.
-					if (color_acceptable_range <= 0) { all_match = false; break; }
+					// With no colour tolerance a differing pixel fails. The scan ends there unless a
+					// match ratio is set, which needs every pixel counted.
+					if (color_acceptable_range <= 0) { all_match = false; if (match_acceptable_range <= 0f) break; all++; continue; }
 					// Alpha値は除いて透明度を無視
 
 					byte sr = (byte)(src_pixel & 0xFF);

@@ -88,7 +88,7 @@ namespace DuplicateFileMerge
 									string item_str = string.Empty;
 									for (int i = 0; i < lst_item.SubItems.Count; i++)
 									{
-										if (item_str != string.Empty)
+										if (i > 0)
 										{
 											item_str += sub_para_sep;
 										}
