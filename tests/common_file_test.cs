@@ -263,6 +263,8 @@ namespace DuplicateFileMerge
 		[Fact]
 		public void paths_are_opened_or_run()
 		{
+			// open the X display now: under Mono it fails when a child exits while the first control opens it
+			new TextBox().Dispose();
 			string output = Path.Combine(dir, "out.txt");
 			string script = make_file("run.sh", "#!/bin/sh\necho \"$1\" >> \"" + output + "\"\n");
 			Process.Start("chmod", "+x \"" + script + "\"").WaitForExit();
