@@ -263,7 +263,7 @@ namespace DuplicateFileMerge
 		[Fact]
 		public void paths_are_opened_or_run()
 		{
-			// open the X display now: under Mono it fails when a child exits while the first control opens it
+			// Open the X display now: under Mono it fails when a child exits while the first control opens it
 			new TextBox().Dispose();
 			string output = Path.Combine(dir, "out.txt");
 			string script = make_file("run.sh", "#!/bin/sh\necho \"$1\" >> \"" + output + "\"\n");
