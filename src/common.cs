@@ -214,6 +214,10 @@ class common{
 			if(true==lower_change_flg){
 				wild_str = wild_str.ToLower();
 			}
+			// Stars alone leave nothing to match, so the text stays as it is.
+			if(string.Empty==wild_str.Trim('*')){
+				continue;
+			}
 			//	＜＜＜	前方一致」処理	＞＞＞
 			start_at = 0;
 			last_at = 0;

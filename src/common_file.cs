@@ -1340,7 +1340,10 @@ namespace DuplicateFileMerge
                         }
                         else
                         {
-                            ret = common_file.file_delete_or_recycler(check_del_path[i], recycler_flg);
+                            if (common_file.file_delete_or_recycler(check_del_path[i], recycler_flg))
+                            {
+                                ret = true;
+                            }
                         }
                     }
                     catch
@@ -1947,14 +1950,17 @@ namespace DuplicateFileMerge
                     System.Threading.Thread.Sleep(100);
                 }
 
-                // An empty backup name means the source is deleted rather than kept.
+                // An empty backup name means the source is deleted rather than kept. Either
+                // failing fails the backup.
                 if (bkup_path != string.Empty)
                 {
-                    common_file.file_rename(path, bkup_path);
+                    if (!common_file.file_rename(path, bkup_path))
+                        return false;
                 }
                 else
                 {
-                    common_file.file_delete(path, true);
+                    if (!common_file.file_delete(path, true))
+                        return false;
                 }
             }
             catch (System.UnauthorizedAccessException)
@@ -2280,7 +2286,7 @@ namespace DuplicateFileMerge
             try
             {
                 // フォルダオープン処理
-                if ( param==string.Empty && Directory.Exists(cmd_trim)
+                if ( param==string.Empty && Directory.Exists(cmd_trim) && Path.GetDirectoryName(cmd_trim) != null
                      && Directory.GetFileSystemEntries(Path.GetDirectoryName(cmd_trim), Path.GetFileName(cmd_trim) + ".*").Length > 0 )
                 {
                     // ファイルの拡張子対策

@@ -275,10 +275,13 @@ namespace DuplicateFileMerge
 		{
 			TreeNode getnode = null;
 			// Depth-first search. The first node whose FullPath equals path wins, using an
-			// ordinal, case-sensitive string compare.
+			// ordinal, case-sensitive string compare. A root node such as "C:\" already ends with
+			// the separator, so FullPath doubles it below that root: "C:\a" is also tried as "C:\\a".
+			int sep_at = path.IndexOf(Path.DirectorySeparatorChar);
+			string root_full_path = (sep_at == -1) ? path : path.Insert(sep_at, Path.DirectorySeparatorChar.ToString());
 			foreach (TreeNode node in nodes)
 			{
-				if (node.FullPath == path)
+				if (node.FullPath == path || node.FullPath == root_full_path)
 				{
 					getnode = node;
 					break;
@@ -484,9 +487,9 @@ namespace DuplicateFileMerge
 			OpenFileDialog openf = new OpenFileDialog();
 			string select_full_path = string.Empty;
 
-			// GetFullPath resolves relative text against the current directory and throws on
-			// illegal path characters.
-			if (t_box.Text != string.Empty) { select_full_path = Path.GetFullPath(t_box.Text); }
+			// GetFullPath resolves relative text against the current directory. Text that is no
+			// path, such as one with illegal characters, leaves select_full_path empty.
+			try { if (t_box.Text != string.Empty) { select_full_path = Path.GetFullPath(t_box.Text); } } catch { }
 
 			// A file path preselects that file and a folder path opens in that folder; anything
 			// else falls back to init_path.
@@ -520,6 +523,7 @@ namespace DuplicateFileMerge
 				t_box.Text = openf.FileName;
 				rtn = true;
 			}
+			openf.Dispose();
 
 			return rtn;
 		}
@@ -552,6 +556,7 @@ namespace DuplicateFileMerge
 				t_box.Text = browserD.SelectedPath;
 				rtn = true;
 			}
+			browserD.Dispose();
 
 			return rtn;
 		}
@@ -700,6 +705,10 @@ namespace DuplicateFileMerge
 			/// Non-zero only while a hook is installed; an instance holds at most one.
 			/// </summary>
 			private IntPtr hHook = IntPtr.Zero;
+			/// <summary>
+			/// Keeps the delegate handed to SetWindowsHookEx alive while the hook is installed.
+			/// </summary>
+			private HOOKPROC hook_proc;
 
 			public ButtonTextCustomizableMessageBox()
 			{
@@ -760,7 +769,8 @@ namespace DuplicateFileMerge
 				// two.
 				this.EndHook();
 				// WH_CBTでフック開始
-				this.hHook = SetWindowsHookEx(WH_CBT, this.HookProc, IntPtr.Zero, GetCurrentThreadId());
+				this.hook_proc = this.HookProc;
+				this.hHook = SetWindowsHookEx(WH_CBT, this.hook_proc, IntPtr.Zero, GetCurrentThreadId());
 			}
 
 			/// <summary>

@@ -35,7 +35,11 @@ namespace DuplicateFileMerge
 			try
 			{
 				fin = new FileStream(file_path, FileMode.Open, FileAccess.Read);
-				ret_img = Image.FromStream(fin);
+				// The image reads from a copy in memory, which must stay open for its lifetime,
+				// so the file itself can be closed.
+				MemoryStream mem = new MemoryStream();
+				fin.CopyTo(mem);
+				ret_img = Image.FromStream(mem);
 			}
 			catch
 			{

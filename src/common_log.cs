@@ -126,6 +126,7 @@ namespace DuplicateFileMerge
 					// ログファイルを開く
 					string Path_f= Path.GetFullPath (log_file_name);
 					log_writer = new StreamWriter (Path_f, false, w_encode);
+					log_count = 0;
 					if (kind == (int)log_start_kind.start) {
 						log_output (1, "--ログ収集開始(" + DateTime.Now + ")--");
 					} else if (kind == (int)log_start_kind.change) {
@@ -162,24 +163,30 @@ namespace DuplicateFileMerge
 		static public bool log_end (int kind)
 		{
 			bool ret = false;
-			if (log_writer != null) {
-				if (kind == (int)log_start_kind.start) {
-					log_output (1,"--ログ収集終了(" + DateTime.Now + ")--");
-				} else if (kind == (int)log_start_kind.change) {
-					log_output (1,"--ログファイルの置き換え(" + DateTime.Now + ")--");
-				}
+			// The mutex keeps log_output on other threads away from the writer while it closes.
+			mut.WaitOne ();
+			try {
+				if (log_writer != null) {
+					if (kind == (int)log_start_kind.start) {
+						log_output (1,"--ログ収集終了(" + DateTime.Now + ")--");
+					} else if (kind == (int)log_start_kind.change) {
+						log_output (1,"--ログファイルの置き換え(" + DateTime.Now + ")--");
+					}
 
-				// 一応クリアして終了
-				try {
-					log_writer.Close ();
-				} catch {
-					MessageBox.Show (
-						"ログファイルのクローズに失敗しました。"
-					, "ログファイルクローズエラー"
-					, MessageBoxButtons.OK
-					);
+					// 一応クリアして終了
+					try {
+						log_writer.Close ();
+					} catch {
+						MessageBox.Show (
+							"ログファイルのクローズに失敗しました。"
+						, "ログファイルクローズエラー"
+						, MessageBoxButtons.OK
+						);
+					}
+					log_writer = null;
 				}
-				log_writer = null;
+			} finally {
+				mut.ReleaseMutex ();
 			}
 			// This always returns false.
 			return (ret);
@@ -217,6 +224,9 @@ namespace DuplicateFileMerge
 						// file holds 501 lines before the next one starts.
 						if (log_count > log_count_max) {
 							log_count = 0;
+							// The new file takes the encoding of the one it replaces, which log_start
+							// read from the old log when it was given none.
+							Encoding w_encode = log_writer.Encoding;
 							try {
 								// This closes the old file through log_end, which writes its end
 								// line via log_output while this thread still holds the mutex. A
@@ -227,7 +237,7 @@ namespace DuplicateFileMerge
 								string Path_f = Path.GetFullPath (log_file_name);
 								// append is false, so the file is truncated; log_file_backup must
 								// run first.
-								log_writer = new StreamWriter (Path_f, false, log_encode);
+								log_writer = new StreamWriter (Path_f, false, w_encode);
 								ret = true;
 							} catch {
 								log_writer = null;

@@ -135,7 +135,11 @@ namespace DuplicateFileMerge
 						case "TextBox":
 							{
 								TextBox txtbox = (TextBox)obj;
-								sw.WriteLine(tmp_info.control + common_save.para_start_char + txtbox.Text);
+								// Each line of the text gets its own key line; the loader joins them again.
+								foreach (string line in txtbox.Text.Split(new string[] { "\r\n", "\n", "\r" }, StringSplitOptions.None))
+								{
+									sw.WriteLine(tmp_info.control + common_save.para_start_char + line);
+								}
 							}
 							break;
 						case "NumericUpDown":
@@ -259,6 +263,7 @@ namespace DuplicateFileMerge
 			if (System.IO.File.Exists(path))
 			{
 				StreamReader sr = null;
+				string prev_key = string.Empty;
 
 				try
 				{
@@ -328,13 +333,9 @@ namespace DuplicateFileMerge
 									{
 										ListBox lst = (ListBox)tmp.obj;
 										
-										// Each '>'-separated piece of the value is added as its
-										// own item. Items are appended, not replacing existing
-										// ones.
-										foreach (string tmp_str in vals)
-										{
-											lst.Items.Add(tmp_str);
-										}
+										// Each line is one item, '>' and all. Items are appended,
+										// not replacing existing ones.
+										lst.Items.Add(val);
 									}
 									break;
 
@@ -357,26 +358,24 @@ namespace DuplicateFileMerge
 									{
 											CheckedListBox lst = (CheckedListBox)tmp.obj;
 											
-											foreach (string tmp_str in vals)
-											{
-												string[] tmp2 = common_save.sub_para_get(tmp_str);
+											// Each line is one item, '>' and all.
+											string[] tmp2 = common_save.sub_para_get(val);
 
-												lst.Items.Add(tmp2[0]);
-												if (tmp2.Length > 1)
-												{
-													 if (common_save.true_or_false_judge(tmp2[1]) == true)
-													 {
-														 lst.SetItemChecked(lst.Items.Count - 1, true);
-													 }
-													 else
-													 {
-														 lst.SetItemChecked(lst.Items.Count - 1, false);
-													 }
-												}
-												else
-												{
-													lst.SetItemChecked(lst.Items.Count - 1, false);
-												}
+											lst.Items.Add(tmp2[0]);
+											if (tmp2.Length > 1)
+											{
+												 if (common_save.true_or_false_judge(tmp2[1]) == true)
+												 {
+													 lst.SetItemChecked(lst.Items.Count - 1, true);
+												 }
+												 else
+												 {
+													 lst.SetItemChecked(lst.Items.Count - 1, false);
+												 }
+											}
+											else
+											{
+												lst.SetItemChecked(lst.Items.Count - 1, false);
 											}
 									}
 									break;
@@ -400,18 +399,19 @@ namespace DuplicateFileMerge
 									case "TextBox":
 									{
 										TextBox txtbox = (TextBox)tmp.obj;
-										txtbox.Text = val;
+										// A line with the same key as the one before continues the text.
+										txtbox.Text = (prev_key == key) ? txtbox.Text + "\r\n" + val : val;
 									}
 									break;
 
 									case "NumericUpDown":
 									{
 										NumericUpDown num = (NumericUpDown)tmp.obj;
-										// Text that doesn't parse as int, or an int outside
+										// Text that doesn't parse as a number, or a number outside
 										// Minimum..Maximum, leaves the control unchanged.
 										try
 										{
-											num.Value = int.Parse(val);
+											num.Value = decimal.Parse(val);
 										}
 										catch
 										{
@@ -434,6 +434,7 @@ namespace DuplicateFileMerge
 								break;
 							}
 						}
+						prev_key = key;
 					}
 				}
 				catch (ArgumentOutOfRangeException)

@@ -92,6 +92,10 @@ namespace DuplicateFileMerge
 			TreeView drives = new TreeView();
 			common_form.node_drive_set(drives);
 			Assert.Contains(Path.GetPathRoot(dir), node_names(drives.Nodes));
+			// A root that ends with the separator still finds the folders added below it.
+			drives.PathSeparator = "/";
+			Assert.True(common_form.node_select_or_add(drives, dir + "/x", false));
+			Assert.Equal("x", drives.SelectedNode.Text);
 		}
 
 		private static string[] node_names(TreeNodeCollection nodes)

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Text;
+using System.Threading;
 using Xunit;
 
 namespace DuplicateFileMerge
@@ -42,6 +43,51 @@ namespace DuplicateFileMerge
 			Assert.EndsWith("--ログファイル名変更(" + path + "→" + renamed + ")--", new_lines[0]);
 			Assert.StartsWith("--ログ収集終了(", new_lines[1]);
 
+			common_log.log_output_flg = false;
+		}
+
+		[Fact]
+		public void log_rolls_over_with_the_encoding_it_read()
+		{
+			string path = Path.Combine(dir, "err.log");
+			common_log.log_output_flg = true;
+			common_log.log_count_max = 2;
+
+			Assert.True(common_log.log_start((int)common_log.log_start_kind.start, path, null));
+			Assert.True(common_log.log_output(1, "a"));
+			Assert.True(common_log.log_output(1, "b"));
+			Assert.True(common_log.log_output(1, "c"));
+			common_log.log_end();
+
+			Assert.Equal("b", File.ReadAllLines(path + "_old")[2]);
+			Assert.Equal("c", File.ReadAllLines(path)[0]);
+			common_log.log_output_flg = false;
+		}
+
+		[Fact]
+		public void log_end_waits_for_a_line_being_written()
+		{
+			string path = Path.Combine(dir, "err.log");
+			common_log.log_output_flg = true;
+			common_log.log_count_max = int.MaxValue;
+			Exception error = null;
+			bool done = false;
+			Thread writer = new Thread(() =>
+			{
+				try { while (!done) { common_log.log_output(1, "x"); } }
+				catch (Exception e) { error = e; }
+			});
+
+			writer.Start();
+			for (int i = 0; i < 1000; i++)
+			{
+				common_log.log_start((int)common_log.log_start_kind.start, path, Encoding.UTF8);
+				common_log.log_end();
+			}
+			done = true;
+			writer.Join();
+
+			Assert.Null(error);
 			common_log.log_output_flg = false;
 		}
 

@@ -28,7 +28,7 @@ namespace DuplicateFileMerge
 		{
 			ComboBox combo = new ComboBox();
 			combo.Items.AddRange(new object[] { "one", "two" });
-			return new Control[] { new ListBox(), new ListView(), new CheckedListBox(), new RadioButton(), new CheckBox(), new TextBox(), new NumericUpDown(), combo };
+			return new Control[] { new ListBox(), new ListView(), new CheckedListBox(), new RadioButton(), new CheckBox(), new TextBox() { Multiline = true }, new NumericUpDown(), combo };
 		}
 
 		[Fact]
@@ -46,7 +46,7 @@ namespace DuplicateFileMerge
 			c_list.Items.Add("y", true);
 			((RadioButton)src[3]).Checked = true;
 			((CheckBox)src[4]).Checked = true;
-			src[5].Text = "a = b > c";
+			src[5].Text = "a = b > c\r\n\r\nlast";
 			((NumericUpDown)src[6]).Value = 42;
 			((ComboBox)src[7]).SelectedItem = "two";
 			Form_Version.check_time = "2026/12/15 10:00:00";
@@ -72,7 +72,7 @@ namespace DuplicateFileMerge
 			Assert.True(loaded_list.GetItemChecked(1));
 			Assert.True(((RadioButton)dest[3]).Checked);
 			Assert.True(((CheckBox)dest[4]).Checked);
-			Assert.Equal("a = b > c", dest[5].Text);
+			Assert.Equal("a = b > c\r\n\r\nlast", dest[5].Text);
 			Assert.Equal(42, ((NumericUpDown)dest[6]).Value);
 			Assert.Equal("two", ((ComboBox)dest[7]).SelectedItem);
 		}

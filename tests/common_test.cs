@@ -43,6 +43,9 @@ namespace DuplicateFileMerge
 			Assert.Equal("_y", change("**abc", "x_abc_y"));
 			Assert.Equal("a", change("-**", "a-b-c"));
 			Assert.Equal("ab", change("xx", "axxbxx"));
+			// Stars alone leave nothing to strip.
+			Assert.Equal("ab", change("*", "ab"));
+			Assert.Equal("ab", change("**", "ab"));
 		}
 
 		[Fact]
