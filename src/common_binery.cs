@@ -15,24 +15,24 @@ class common_binery{
 		addr = 16;
 		try{
 			int				read_count;
-			long			ppp,src_len;
+			long			remain_len,src_len;
 			fs = new FileStream(path,FileMode.Open,FileAccess.Read);
 			src_len = fs.Length;
 			if(buf_size>src_len){
 					buf_size = (int)src_len;
 			}
 			org_buf = new Byte[buf_size];
-			ppp = src_len;
-			while((ppp>0)&&(count>0)){
-				if(buf_size>ppp){
-					buf_size = (int)ppp ;
+			remain_len = src_len;
+			while((remain_len>0)&&(count>0)){
+				if(buf_size>remain_len){
+					buf_size = (int)remain_len ;
 					org_buf = null;
 					org_buf = new Byte[buf_size];
 				}
 				// count is spent at 3 per byte shown plus 3 per block read. For example, 48 over a
 				// single block shows 15 bytes.
 				read_count = fs.Read(org_buf,0,buf_size);
-				ppp -= read_count;
+				remain_len -= read_count;
 				count -= 3;
 				for( int cp=0; (cp<read_count)&&(count>0); cp++,count-=3){
 					retV += org_buf[cp].ToString("X2");

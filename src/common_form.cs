@@ -81,16 +81,16 @@ namespace DuplicateFileMerge
 				// Selection shrank: drop the recorded indices that are no longer selected.
 				for (int i = 0; i < select_index_list.Count; i++)
 				{
-					bool ckeck_match = false;
+					bool check_match = false;
 					for (int j = 0; j < l_view.SelectedItems.Count; j++)
 					{
 						if (select_index_list[i] == l_view.SelectedItems[j].Index)
 						{
-							ckeck_match = true;
+							check_match = true;
 							break;
 						}
 					}
-					if (ckeck_match == false)
+					if (check_match == false)
 					{
 						select_index_list.RemoveAt(i);
 						// Step back so the element that RemoveAt shifted into slot i is checked
@@ -573,7 +573,7 @@ namespace DuplicateFileMerge
 
 			// Pixels per character for DropDownWidth. Example: a longest item of 20 characters
 			// gives 20 * 7 = 140 px.
-			const int ComboBox_With_Magnification = 7;
+			const int ComboBox_Width_Magnification = 7;
 			int max_length = 0;
 
 			// Items already in the box count toward the width too, so the drop-down does not
@@ -615,7 +615,7 @@ namespace DuplicateFileMerge
 					}
 				}
 
-				c_box.DropDownWidth = max_length * ComboBox_With_Magnification;
+				c_box.DropDownWidth = max_length * ComboBox_Width_Magnification;
 				c_box.Enabled = true;
 			}
 
