@@ -1055,7 +1055,7 @@ namespace DuplicateFileMerge
                     if (backup_flg)
                     {
                         // A failed backup returns false before the source is touched.
-                        if (!common_file.file_backup(dest_file, (int)Backup_Param.add_place_kind.extension, "_old", false, 0, false, ref wait_flg))
+                        if (!common_file.file_backup(dest_file, (int)Backup_Param.add_place_kind.extension, common.backup_extension, false, 0, false, ref wait_flg))
                             return false;
                     }
                     else
@@ -1104,7 +1104,7 @@ namespace DuplicateFileMerge
 
             // del_msg_flg, which adds a prompt for each directory, is set only at level all_nomal
             // or above.
-            bool del_msg_flg = disp_kind >= (int)msg_disp_kind.all_nomal ? true : false;
+            bool del_msg_flg = disp_kind >= (int)msg_disp_kind.all_nomal;
             ret = delete_proc(list_del_path, disp_kind, del_msg_flg, recycler_flg, tracking_flg);
 
             return ret;
@@ -1117,7 +1117,7 @@ namespace DuplicateFileMerge
         /// <returns></returns>
         public static bool delete_proc(List<string> del_path, int disp_kind, bool tracking_flg)
         {
-            bool del_msg_flg = (disp_kind >= (int)msg_disp_kind.all_nomal ? true : false);
+            bool del_msg_flg = (disp_kind >= (int)msg_disp_kind.all_nomal);
             return delete_proc(del_path, disp_kind, del_msg_flg, false, tracking_flg);
         }
 
@@ -1448,7 +1448,7 @@ namespace DuplicateFileMerge
             catch
             {
                 // The message is shown only at level err_only or above.
-                if( disp_kind >= 1 )
+                if( disp_kind >= (int)msg_disp_kind.err_only )
                 {
                     MessageBox.Show("ディレクトリ削除エラー。「" + hDirectoryInfo.FullName + "」を処理中。", "エラー", MessageBoxButtons.OK);
                 }

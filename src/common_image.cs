@@ -657,7 +657,7 @@ namespace DuplicateFileMerge
 				//１ピクセルでも『一致』でなければ保存できない
 				rtn = true;
 			}
-			else if (match_acceptable_range > 0f && ((float)match_cnt / (float)all) > match_acceptable_range)
+			else if (match_acceptable_range > 0f && ((float)match_cnt / all) > match_acceptable_range)
 			{
 				//許容範囲を指定しないとこっちは実行しない
 				res_val |= (int)Image_Match_Result_Bit.Match_Acceptable_Range;

@@ -93,7 +93,7 @@ namespace DuplicateFileMerge
 			}
 			// This compares references, so a different Encoding instance for the same charset
 			// still counts as a change and reopens the file.
-			if ((object)log_encode != (object)encode) {
+			if (log_encode != encode) {
 				log_encode = encode;
 				param_change = true;
 			}
@@ -151,7 +151,7 @@ namespace DuplicateFileMerge
 
 		public static bool log_end ()
 		{
-			return( log_end(0));
+			return( log_end((int)log_start_kind.start));
 		}
 
 		/// <summary>
@@ -304,7 +304,7 @@ namespace DuplicateFileMerge
 							common_file.file_backup (Path_f, b_para);
 						} else {
 							// For example, err.log becomes err.log_old.
-							common_file.file_rename (Path_f, Path_f + "_old");
+							common_file.file_rename (Path_f, Path_f + common.backup_extension);
 						}
 					} else {
 						common_file.file_delete (Path_f, true);
